@@ -1,0 +1,30 @@
+using UnityEngine;
+
+public class BundleAction : Tiny.UIToggleAction {
+
+	public string bundle;
+	
+	private MeshRenderer tooltip;
+	
+	void Start() {
+		tooltip = GetComponentInChildren<MeshRenderer>();
+		toggleState = BundleManager.IsBundleEnabled(bundle);
+	}
+	
+	/// <summary>
+	/// toggleState already holds the new value here, so the bundle and tooltip follow it rather
+	/// than flip it.
+	/// </summary>
+	void OnToggle() {
+		if (toggleState) {
+			BundleManager.EnableBundle(bundle);
+		} else {
+			BundleManager.DisableBundle(bundle);
+		}
+		
+		if (tooltip != null) {
+			tooltip.enabled = toggleState;
+		}
+	}
+	
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace Tiny
+{
+public class UIDeletePlayerPrefsAction : UIAction
+{
+    void OnAction ()
+    {
+        PlayerPrefs.DeleteAll();
+    }
+}
+}
