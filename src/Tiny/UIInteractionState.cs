@@ -1,0 +1,11 @@
+namespace Tiny
+{
+public enum UIInteractionState
+{
+    Default,
+    Hover,
+    Pushed,
+    Released,
+    Disabled
+}
+}
