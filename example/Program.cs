@@ -91,8 +91,8 @@ public static class Program {
             if (string.IsNullOrEmpty(text)) continue;
             var alpha = textMesh != null ? textMesh.color.a : pro.color.a;
             var position = go.transform.position;
-            Console.WriteLine("text {0} ({1:F1}, {2:F1}){3}: {4}", go.name, position.x, position.y,
-                alpha < 1 ? string.Format(" alpha {0:F2}", alpha) : string.Empty, text.Replace("\n", "\\n"));
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "text {0} ({1:F1}, {2:F1}){3}: {4}", go.name, position.x, position.y,
+                alpha < 1 ? string.Format(CultureInfo.InvariantCulture, " alpha {0:F2}", alpha) : string.Empty, text.Replace("\n", "\\n")));
         }
         foreach (var dialog in UIDialog.Stack.Where(d => d != null && d.IsShowing)) Console.WriteLine("dialog " + dialog.name);
     }

@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.Json;
 
 /// <summary>
 /// Runs the example host the way its user does: a fresh data folder, commands in, output read.
@@ -26,12 +27,26 @@ sealed class Host
         environment["WWW_URL_MAP"] = string.Join(";", baseUrls.Zip(ports, (url, port) => url + "=http://127.0.0.1:" + port + "/"));
     }
 
-    public void Prefs(string ints)
+    /// <summary>
+    /// Saved prefs before a start, e.g. Prefs("\"pullCount\":9").
+    /// </summary>
+    public void Prefs(string ints, string strings = "")
     {
-        File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), "{\"strings\":{},\"ints\":{" + ints + "}}");
+        File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), "{\"strings\":{" + strings + "},\"ints\":{" + ints + "}}");
     }
 
-    public string PrefsText => File.ReadAllText(Path.Combine(data, "PlayerPrefs.json"));
+    /// <summary>
+    /// A saved pref as text, null when there is none.
+    /// </summary>
+    public string Pref(string key)
+    {
+        var root = JsonDocument.Parse(File.ReadAllText(Path.Combine(data, "PlayerPrefs.json"))).RootElement;
+        foreach (var kind in new[] { "strings", "ints" })
+        {
+            if (root.GetProperty(kind).TryGetProperty(key, out var value)) return value.ToString();
+        }
+        return null;
+    }
 
     public string Run(params string[] commands)
     {

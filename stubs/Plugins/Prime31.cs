@@ -38,9 +38,9 @@ namespace Prime31
         }
     }
 
-    public enum AdMobBanner { Phone_320x50, Tablet_300x250, Tablet_468x60, Tablet_728x90, SmartBanner }
+    public enum AdMobBanner { SmartBanner }
 
-    public enum AdMobLocation { TopLeft, TopCenter, TopRight, Centered, BottomLeft, BottomCenter, BottomRight }
+    public enum AdMobLocation { BottomCenter }
 
     public static class AdMob
     {
@@ -179,10 +179,14 @@ namespace Prime31
             Debug.Log("IAP: init");
         }
 
+        /// <summary>
+        /// Every asked product is in the store; without network no product data comes.
+        /// </summary>
         public static void requestProductData(string[] iosProductIdentifiers, string[] androidSkus, Action<List<IAPProduct>> completionHandler)
         {
             var products = new List<IAPProduct>();
-            foreach (var sku in androidSkus)
+            var online = Application.internetReachability != NetworkReachability.NotReachable;
+            foreach (var sku in online ? androidSkus : new string[0])
             {
                 products.Add(new IAPProduct { productId = sku, title = sku, description = "Store product " + sku, price = "EUR 0.99", currencyCode = "EUR" });
             }

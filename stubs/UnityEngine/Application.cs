@@ -16,7 +16,7 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor = 0, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+    public enum RuntimePlatform { Android = 11 }
 
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
@@ -28,7 +28,7 @@ namespace UnityEngine
         Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown
     }
 
-    public enum DeviceType { Unknown, Handheld, Console, Desktop }
+    public enum DeviceType { Unknown, Handheld }
 
     public static class Application
     {

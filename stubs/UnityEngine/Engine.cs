@@ -245,7 +245,7 @@ namespace UnityEngine
         /// Finds the method by name whatever its access, in base classes too, preferring the one
         /// whose parameter count fits the value; returns false when there is none.
         /// </summary>
-        internal static bool Call(Component component, string methodName, object value = null, bool message = false)
+        internal static bool Call(Component component, string methodName, object value = null)
         {
             var key = component.GetType().FullName + ":" + methodName + ":" + (value != null);
             MethodInfo method;

@@ -21,7 +21,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5;
         public float nearClipPlane = 0.3f;
 
@@ -111,12 +110,11 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
         public TouchPhase phase;
     }
 
-    public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, Menu = 319 }
+    public enum KeyCode { None = 0, Escape = 27 }
 
     public static class Input
     {
@@ -143,7 +141,7 @@ namespace UnityEngine
         public static void SetTouch(Vector2 position, TouchPhase phase)
         {
             current.Clear();
-            current.Add(new Touch { fingerId = 0, position = position, phase = phase });
+            current.Add(new Touch { position = position, phase = phase });
             mousePosition = position;
         }
 

@@ -17,7 +17,6 @@ namespace UnityEngine
         public static Vector2 operator *(float d, Vector2 a) { return a * d; }
         public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
-        public override string ToString() { return string.Format("({0:F1}, {1:F1})", x, y); }
     }
 
     public struct Vector3
@@ -51,7 +50,6 @@ namespace UnityEngine
             if (distance <= maxDistanceDelta || distance == 0) return target;
             return current + diff / distance * maxDistanceDelta;
         }
-        public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1})", x, y, z); }
     }
 
     public struct Quaternion
@@ -143,7 +141,6 @@ namespace UnityEngine
         public static bool operator !=(Color a, Color b) { return !(a == b); }
         public override bool Equals(object o) { return o is Color && this == (Color)o; }
         public override int GetHashCode() { return r.GetHashCode() ^ g.GetHashCode() << 2 ^ b.GetHashCode() >> 2 ^ a.GetHashCode() >> 1; }
-        public override string ToString() { return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
     }
 
     public static class Mathf

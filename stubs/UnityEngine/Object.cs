@@ -260,7 +260,7 @@ namespace UnityEngine
                 if (!go.activeInHierarchy) continue;
                 foreach (var component in go.components.ToArray())
                 {
-                    if (!component.destroyed) received |= Engine.Call(component, methodName, value, true);
+                    if (!component.destroyed) received |= Engine.Call(component, methodName, value);
                 }
             }
             if (!received && options == SendMessageOptions.RequireReceiver)

@@ -1,0 +1,205 @@
+using Prime31;
+using Tiny;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The example host's scene loaded in this process, for what a test needs to reach inside: the
+/// store's paid answer, effects without text, and the helpers that no scene shows.
+/// </summary>
+[Collection("engine")]
+public class InProcessTests
+{
+    static void Load()
+    {
+        PlayerPrefs.DeleteAll();
+        Engine.Load(Scene.Build);
+        Engine.Frame(1 / 60f);
+    }
+
+    static void Run(params string[] commands)
+    {
+        foreach (var command in commands) Program.Run(command);
+    }
+
+    static T Find<T>(string name) where T : Component
+    {
+        return Toolkit.FindObjectsOfType<T>(true).First(c => c.name == name);
+    }
+
+    [Fact]
+    public void PaidPurchaseCountsHidesTheBannerAndOpensTheCreateDialog()
+    {
+        Load();
+        Run("wait 3.5");
+        Assert.True(AdMobController.Instance.IsShowingBanner());
+        IAP.answerPaid = true;
+        try
+        {
+            Run("tap SettingsButton", "tap PurchaseButton", "tap Confirm", "wait 0.5");
+        }
+        finally
+        {
+            IAP.answerPaid = false;
+        }
+        Assert.Equal(1, PurchaseManager.purchasedCustomBundles);
+        Assert.False(AdMobController.Instance.IsShowingBanner());
+        Assert.Equal("CreateBundle", UIDialog.TopDialog.name);
+        Assert.True(UIDialog.TopDialog.IsShowing);
+    }
+
+    [Fact]
+    public void BubblesRunAndTheMusicDucksWhileTheAnswerSounds()
+    {
+        Load();
+        var shell = AnswerController.Instance;
+        var volume = shell.backgroundMusic.volume;
+        Assert.False(shell.bubbles.isPlaying);
+        Run("drag Flap 0 -2", "wait 0.3");
+        Assert.True(shell.bubbles.isPlaying);
+        Assert.Equal(volume * shell.backgroundMusicVolumeFalloff, shell.backgroundMusic.volume, 3);
+        Run("wait 1.5");
+        Assert.False(shell.bubbles.isPlaying);
+        Assert.Equal(volume, shell.backgroundMusic.volume);
+    }
+
+    [Fact]
+    public void SceneEffectsFadeMoveFollowAndEnd()
+    {
+        Load();
+        var underwater = Find<SpriteRenderer>("UnderwaterRay");
+        var ground = Find<Transform>("WaterGround");
+        var fish = Find<SpriteRenderer>("Fish");
+        var splash = Find<AudioSource>("Splash");
+        Run("wait 0.3");
+        Assert.False(underwater.enabled);
+        var groundX = ground.position.x;
+        var sprites = new HashSet<Sprite>();
+        for (var i = 0; i < 24; i++)
+        {
+            Engine.Frame(1 / 60f);
+            sprites.Add(fish.sprite);
+        }
+        Assert.True(underwater.enabled);
+        Assert.InRange(underwater.color.a, 0.001f, 0.3f);
+        Assert.Equal(fish.GetComponent<AnimatedSpriteSequence>().sequence.ToHashSet(), sprites);
+        Assert.True(splash.isPlaying);
+        Assert.Equal("Splash", splash.clip.name);
+        Assert.InRange(ground.position.x - groundX, 0.035f, 0.045f);
+
+        Run("drag Flap 0 -2");
+        var flap = Find<Transform>("Flap");
+        var anchor = Find<Transform>("FlapAnchor");
+        var cord = Find<Transform>("Cord");
+        Assert.Equal((flap.position + anchor.position) * 0.5f, cord.position);
+        Assert.Equal(Vector3.Distance(flap.position, anchor.position), cord.localScale.x, 3);
+        Assert.InRange(Find<Transform>("BubbleTrail").position.y, -4, -2.3f);
+
+        var bar = Find<ScreenLayout>("ButtonBar");
+        Assert.Equal(-6.4f + bar.verticalUnits, bar.transform.position.y, 3);
+
+        Run("tap SettingsButton");
+        var purchase = Find<Transform>("PurchaseButton");
+        var scales = new List<float>();
+        for (var i = 0; i < 60; i++)
+        {
+            Engine.Frame(1 / 60f);
+            scales.Add(purchase.localScale.x);
+        }
+        Assert.InRange(scales.Min(), 0.99f, 1.03f);
+        Assert.InRange(scales.Max(), 1.07f, 1.1f);
+
+        Run("wait 5.5");
+        Assert.True(splash == null);
+        Assert.False(Find<Transform>("TreasureRay").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TextsFollowTheLanguageWithParametersOptionsAndReplace()
+    {
+        Load();
+        Localize.LoadDefaultFile();
+        Localize.Load(new TextAsset("KEY;en;de\nGREETING;Hello $0 and $1;Hallo $0 und $1\nSETTINGS;Settings;Einstellungen\n"));
+        Localize.RebuildActiveDatabase();
+        Assert.Equal("Hello Sea and Shell", Localize.Text("GREETING", "Sea", "Shell"));
+        Assert.Equal("HELLO SEA AND $1", Localize.Text("GREETING", Localize.TextOptions.uppercase, "Sea"));
+        Assert.Equal("save", Localize.Text("$SAVE", Localize.TextOptions.lowercase));
+        Assert.Equal("NO_SUCH_KEY", Localize.Text("NO_SUCH_KEY"));
+        Assert.Equal("Press Save, Sea", Localize.Replace("Press $SAVE, $0", "Sea"));
+
+        Toolkit.FindObjectOfType<NewsController>(true).GetComponent<UIDialog>().Show();
+        Engine.Frame(1 / 60f);
+        var sign = Find<MeshFilter>("Sign");
+        Assert.Equal(74, sign.mesh.vertices.Length);
+        try
+        {
+            Localize.Language = SystemLanguage.German;
+            Assert.Equal("Einstellungen", Find<TextMeshPro>("SettingsButtonLabel").text);
+            Assert.Equal("Neuigkeiten", Find<TextMeshPro>("NewsTitle").text);
+            Assert.Equal(38, sign.mesh.vertices.Length);
+            Assert.Equal("Hallo Sea und Shell", Localize.Text("GREETING", "Sea", "Shell"));
+        }
+        finally
+        {
+            Localize.Language = SystemLanguage.English;
+        }
+        Assert.Equal("Settings", Find<TextMeshPro>("SettingsButtonLabel").text);
+    }
+
+    [Fact]
+    public void MessageBoxesShowTheirButtonsRunTheirActionsAndAlertsAreNotRepeated()
+    {
+        Load();
+        var ok = MessageBoxController.Show("Title", "Message");
+        Assert.Equal("OK", ok.confirmButtonText);
+        Assert.True(ok.confirmButton.activeSelf);
+        Assert.False(ok.cancelButton.activeSelf);
+        ok.Confirm();
+
+        var said = string.Empty;
+        var back = MessageBoxController.Show("Title", "Message", null, "Back", () => said += "confirm", () => said += "back");
+        Assert.Equal("BACK", back.confirmButtonText);
+        Assert.False(back.cancelButton.activeSelf);
+        back.Confirm();
+        Assert.Equal("back", said);
+
+        var both = MessageBoxController.Show("Title", "Message", "Yes", "No", () => said += ",yes", () => said += ",no");
+        Assert.True(both.confirmButton.activeSelf && both.cancelButton.activeSelf);
+        Assert.Equal("dialog", both.GetComponent<UIDialog>() == UIDialog.TopDialog ? "dialog" : "not on top");
+        both.Cancel();
+        Assert.Equal("back,no", said);
+        Engine.Frame(1 / 60f);
+        Assert.Empty(Toolkit.FindObjectsOfType<MessageBoxController>());
+
+        AlertHelper.ShowAlert("Alert", "Same");
+        AlertHelper.ShowAlert("Alert", "Same");
+        Assert.Single(Toolkit.FindObjectsOfType<MessageBoxController>());
+        AlertHelper.ShowAlert("Alert", "Other");
+        Assert.Equal(2, Toolkit.FindObjectsOfType<MessageBoxController>().Length);
+    }
+
+    [Fact]
+    public void BlockingGetBundleReturnsTheServersAnswer()
+    {
+        using (var server = new Server())
+        {
+            var map = Environment.GetEnvironmentVariable("WWW_URL_MAP");
+            Environment.SetEnvironmentVariable("WWW_URL_MAP", new Host(server.port).environment["WWW_URL_MAP"]);
+            try
+            {
+                var bundle = ServiceClient.GetBundle("DefaultNegative", "De");
+                Assert.Null(bundle.errorCode);
+                Assert.Equal("DefaultNegative;Negativ;De;4;default", bundle.payload.ToString());
+                var unknown = ServiceClient.GetBundle("Custom7", "De");
+                Assert.Equal(3, unknown.errorCode);
+                Assert.Null(unknown.payload);
+                Assert.True(unknown.alert.show);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("WWW_URL_MAP", map);
+            }
+        }
+    }
+}
