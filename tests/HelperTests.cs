@@ -153,7 +153,7 @@ public class HelperTests
     public void DownloadedTexturesAreCachedByUrl()
     {
         LoadScene();
-        var png = Path.Combine(Directory.CreateTempSubdirectory("shell-").FullName, "fish.png");
+        var png = Path.Combine(new Host().data, "fish.png");
         File.WriteAllBytes(png, new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R', 0, 0, 0, 16, 0, 0, 0, 8 });
         var url = "file://" + png;
         Assert.Null(DownloadManager.CachedTexture(url));

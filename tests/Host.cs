@@ -11,7 +11,9 @@ sealed class Host
 {
     static readonly string[] baseUrls = { "https://balanced.service.example/", "https://failover1.service.example/", "https://failover2.service.example/" };
 
-    public readonly string data = Directory.CreateTempSubdirectory("shell-").FullName;
+    static readonly string folders = Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "data", Environment.ProcessId.ToString())).FullName;
+
+    public readonly string data = Directory.CreateDirectory(Path.Combine(folders, Guid.NewGuid().ToString("N"))).FullName;
     public readonly Dictionary<string, string> environment = new Dictionary<string, string>();
 
     public Host(int? serverPort = null)
