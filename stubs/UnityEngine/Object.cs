@@ -152,8 +152,6 @@ namespace UnityEngine
             foreach (var type in components) AddComponent(type);
         }
 
-        public GameObject() : this("New Game Object") { }
-
         internal GameObject(string name, bool enterScene)
         {
             this.name = name;
@@ -250,8 +248,6 @@ namespace UnityEngine
             Send(InChildren(false).ToArray(), methodName, value, options);
         }
 
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-
         void Send(GameObject[] targets, string methodName, object value, SendMessageOptions options)
         {
             var received = false;
@@ -283,7 +279,6 @@ namespace UnityEngine
             set { gameObject.name = value; }
         }
 
-        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
         public Component GetComponent(string type) { return gameObject.GetComponent(type); }
         public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
@@ -296,11 +291,6 @@ namespace UnityEngine
         }
 
         public void SendMessage(string methodName, SendMessageOptions options) { gameObject.SendMessage(methodName, options); }
-
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            gameObject.BroadcastMessage(methodName, value, options);
-        }
     }
 
     public class Behaviour : Component
@@ -401,7 +391,6 @@ namespace UnityEngine
 
         static float Divide(float a, float b) { return b == 0 ? 0 : a / b; }
 
-        public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
 
