@@ -27,7 +27,6 @@ public static class Scene {
 
         var localize = Make("Localize", null, 0, 0, typeof(Localize)).GetComponent<Localize>();
         localize.localizations = new[] { new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "localize.csv"))) };
-        Make("GoogleAnalytics", null, 0, 0, typeof(GoogleAnalyticsV4));
 
         var ads = Make("Ads", null, 0, 0, typeof(AdsManager), typeof(AdMobController), typeof(ChartboostController));
         ads.GetComponent<AdsManager>().adPopupPullCount = 10;
@@ -60,7 +59,7 @@ public static class Scene {
 
         dialogs = Make("Dialogs", null, 0, 0).transform;
         dialogs.position = new Vector3(0, 0, -1);
-        var settings = BuildSettings(shell);
+        var settings = BuildSettings();
         BuildCreateBundle();
         BuildEditBundle();
         BuildEditAnswer();
@@ -76,6 +75,15 @@ public static class Scene {
         buttonBar.GetComponent<ButtonBarController>().portraitBannerHeight = 1;
         buttonBar.GetComponent<ButtonBarController>().landscapeBannerHeight = 0.5f;
         Opens(Button("SettingsButton", buttonBar.transform, 0, 0, "SETTINGS"), settings);
+        var music = Button("MuteButton", buttonBar.transform, 2, 0, "MUSIC", 1.6f);
+        var source = music.AddComponent<AudioSource>();
+        source.clip = Tone("Music", 262, 8, 0.1f);
+        source.loop = true;
+        source.Play();
+        music.AddComponent<MuteAction>();
+        shell.backgroundMusic = source;
+        // Made last, so that it is destroyed last and the scripts' analytics at quit still reach it.
+        Make("GoogleAnalytics", null, 0, 0, typeof(GoogleAnalyticsV4));
     }
 
     static GameObject Make(string name, Transform parent, float x, float y, params Type[] components) {
@@ -164,6 +172,7 @@ public static class Scene {
         treasureRay.delay = 1;
         treasureRay.rotationSpeed = 10;
         treasureRay.maxAlpha = 0.5f;
+        treasureRay.GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 0);
         var underwaterRay = Make("UnderwaterRay", background.transform, 0, 6, typeof(SpriteRenderer), typeof(UnderwaterRayEffect)).GetComponent<UnderwaterRayEffect>();
         underwaterRay.speed = 5;
         underwaterRay.maxAlpha = 0.3f;
@@ -216,7 +225,7 @@ public static class Scene {
         trail.matchRotation = false;
     }
 
-    static UIDialog BuildSettings(AnswerController shell) {
+    static UIDialog BuildSettings() {
         var dialog = Dialog("Settings", Analytics.Screen.Settings, Analytics.Screen.Main, typeof(SettingsController));
         var settings = dialog.transform;
         Label("SettingsTitle", settings, 0, 5.2f, "SETTINGS");
@@ -233,13 +242,6 @@ public static class Scene {
             toggle.AddComponent<BundleAction>().bundle = id;
             Label(id + "Tooltip", toggle.transform, 0, -0.5f, id.Replace("Default", "BUNDLE_").ToUpper());
         }
-        var music = Button("MuteButton", settings, 0, 0.8f, "MUSIC", 1.6f);
-        var source = music.AddComponent<AudioSource>();
-        source.clip = Tone("Music", 262, 8, 0.1f);
-        source.loop = true;
-        source.Play();
-        music.AddComponent<MuteAction>();
-        shell.backgroundMusic = source;
 
         var customBundles = Make("CustomBundles", settings, 0, -0.8f, typeof(CustomBundlesController)).GetComponent<CustomBundlesController>();
         customBundles.spacing = 1.5f;

@@ -12,6 +12,17 @@ public class BundleAction : Tiny.UIToggleAction {
 	}
 	
 	/// <summary>
+	/// Re-read every frame so that the toggle and its tooltip show the bundle's saved state.
+	/// </summary>
+	void Update() {
+		toggleState = BundleManager.IsBundleEnabled(bundle);
+		
+		if (tooltip != null) {
+			tooltip.enabled = toggleState;
+		}
+	}
+	
+	/// <summary>
 	/// toggleState already holds the new value here, so the bundle and tooltip follow it rather
 	/// than flip it.
 	/// </summary>

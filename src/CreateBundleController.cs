@@ -70,9 +70,8 @@ public class CreateBundleController : Singelton<CreateBundleController> {
 	
 	private void Rename() {
 		if (Validate()) {
-			// Reassigning refreshes the edit dialog title through its setter.
 			bundle.name = textField.text;
-			EditBundleController.Instance.bundle = bundle;
+			EditBundleController.Instance.title.text = bundle.name;
 			dialog.Dispose();
 		}
 	}

@@ -84,7 +84,7 @@ public class ItemsController : Singelton<ItemsController> {
 
     void SetupItem(ItemController item, int index, string text) {
         item.gameObject.transform.parent = transform;
-        item.name = itemPrefab.name + " #" + itemCount;
+        item.name = itemPrefab.name + " #" + index;
         item.index = index;
         item.text = text;
         item.transform.localPosition = new Vector2(0, index * spacing);

@@ -55,6 +55,7 @@ public class InProcessTests
         Load();
         var shell = AnswerController.Instance;
         var volume = shell.backgroundMusic.volume;
+        Assert.True(shell.backgroundMusic.gameObject.activeInHierarchy && shell.backgroundMusic.isPlaying);
         Assert.False(shell.bubbles.isPlaying);
         Run("drag Flap 0 -2", "wait 0.3");
         Assert.True(shell.bubbles.isPlaying);
@@ -62,6 +63,11 @@ public class InProcessTests
         Run("wait 1.5");
         Assert.False(shell.bubbles.isPlaying);
         Assert.Equal(volume, shell.backgroundMusic.volume);
+
+        PlayerPrefs.SetInt("mute", 1);
+        Engine.Load(Scene.Build);
+        Engine.Frame(1 / 60f);
+        Assert.False(AnswerController.Instance.backgroundMusic.isPlaying);
     }
 
     [Fact]
@@ -74,6 +80,7 @@ public class InProcessTests
         var splash = Find<AudioSource>("Splash");
         Run("wait 0.3");
         Assert.False(underwater.enabled);
+        Assert.Equal(0, Find<SpriteRenderer>("TreasureRay").color.a);
         var groundX = ground.position.x;
         var sprites = new HashSet<Sprite>();
         for (var i = 0; i < 24; i++)
@@ -100,6 +107,7 @@ public class InProcessTests
         Assert.Equal(-6.4f + bar.verticalUnits, bar.transform.position.y, 3);
 
         Run("tap SettingsButton");
+        Assert.Equal(new Vector2(1.2f, 0.6f), Find<BoxCollider2D>("SettingsButton").size);
         var purchase = Find<Transform>("PurchaseButton");
         var scales = new List<float>();
         for (var i = 0; i < 60; i++)

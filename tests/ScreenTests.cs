@@ -26,7 +26,7 @@ public class ScreenTests
         var host = new Host();
         host.Prefs("\"purchasedBundles\":1,\"pullCount\":5");
         var output = host.Run("tap SettingsButton", "key Escape", "look", "tap SettingsButton", "tap SettingsButton", "look",
-            "tap SettingsButton", "tap MuteButton", "tap AddBundleButton", "look", "tap NameField", "wait 0.2", "look",
+            "tap MuteButton", "tap SettingsButton", "tap AddBundleButton", "look", "tap NameField", "wait 0.2", "look",
             "type abcdefghijklmnopqrstuvwxyz", "look", "key Escape", "tap Version", "look", "tap ResetButton", "look");
         Assert.DoesNotContain("dialog", Host.Screen(output, 1));
         Assert.Contains("clicked outside: Settings", output);

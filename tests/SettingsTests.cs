@@ -2,7 +2,7 @@ using Xunit;
 
 public class SettingsTests
 {
-    const string SAVED_BUNDLE = "\"Custom0_en\":\"{\\\"id\\\":\\\"Custom0\\\",\\\"name\\\":\\\"Shells\\\",\\\"language\\\":\\\"En\\\",\\\"custom\\\":true,\\\"items\\\":[\\\"Hello sea\\\",\\\"Deep blue\\\"]}\"";
+    const string SAVED_BUNDLE = "\"Custom0_en\":\"{\\\"id\\\":\\\"Custom0\\\",\\\"name\\\":\\\"Shells\\\",\\\"language\\\":\\\"En\\\",\\\"custom\\\":true,\\\"items\\\":[\\\"Hello sea\\\",\\\"Deep blue\\\",\\\"Low tide\\\"]}\"";
 
     static string After(string output, string command) => output.Substring(output.IndexOf("> " + command + "\n"));
 
@@ -10,7 +10,7 @@ public class SettingsTests
     public void SwitchedLanguageBundleAndMusicReloadOnCloseAndAreKept()
     {
         var host = new Host();
-        var output = host.Run("tap SettingsButton", "tap LanguageDe", "tap DefaultNegative", "tap MuteButton", "look", "tap CloseSettings");
+        var output = host.Run("tap MuteButton", "tap SettingsButton", "tap LanguageDe", "tap DefaultNegative", "look", "tap CloseSettings");
         var screen = Host.Screen(output);
         Assert.Contains("text LanguageDeTooltip", screen);
         Assert.DoesNotContain("LanguageEnTooltip", screen);
@@ -25,6 +25,7 @@ public class SettingsTests
         Assert.Contains("loaded language: De", output);
         Assert.Contains("disabled bundles: DefaultNegative", output);
         Assert.Contains("text LanguageDeTooltip", Host.Screen(output));
+        Assert.DoesNotContain("DefaultNegativeTooltip", Host.Screen(output));
         Assert.Equal("1", host.Pref("mute"));
         Assert.DoesNotContain("loaded", After(output, "tap CloseSettings"));
     }
@@ -55,16 +56,17 @@ public class SettingsTests
     {
         var host = new Host();
         host.Prefs("\"purchasedBundles\":1", SAVED_BUNDLE);
-        var output = host.Run("tap SettingsButton", "tap EditBundleButton", "tap Item #2", "look", "tap RemoveItemButton", "tap SaveBundleButton",
-            "tap EditBundleButton", "tap RenameBundleButton", "tap NameField", "type Pearls", "tap RenameButton", "look",
-            "tap DeleteBundleButton", "look", "tap Cancel", "look", "tap DeleteBundleButton", "tap Confirm", "wait 0.5", "look");
+        var output = host.Run("tap SettingsButton", "tap EditBundleButton", "tap Item #2", "look", "tap RemoveItemButton",
+            "tap RenameBundleButton", "tap NameField", "type Pearls", "tap RenameButton", "look", "tap SaveBundleButton",
+            "tap EditBundleButton", "tap DeleteBundleButton", "look", "tap Cancel", "look", "tap DeleteBundleButton", "tap Confirm", "wait 0.5", "look");
         var selected = Host.Screen(output, 1);
-        Assert.Contains("text RemoveItemButtonLabel (1.4, 4.2): Remove", selected);
-        Assert.DoesNotContain("RemoveItemButtonLabel (1.4, 3.4)", selected);
-        Assert.Contains("stored bundle: Custom0;Shells;En;1;custom", output);
+        Assert.Contains("text RemoveItemButtonLabel (1.4, 2.6): Remove", selected);
+        Assert.DoesNotContain("RemoveItemButtonLabel (1.4, 4.2)", selected);
         var renamed = Host.Screen(output, 2);
         Assert.Contains("text EditTitle (0.0, 5.2): Pearls", renamed);
-        Assert.Contains("text ItemText (-0.8, 4.2): Deep blue", renamed);
+        Assert.Contains("text ItemText (-0.8, 3.4): Deep blue", renamed);
+        Assert.DoesNotContain("Low tide", renamed);
+        Assert.Contains("stored bundle: Custom0;Pearls;En;2;custom", output);
         var box = Host.Screen(output, 3);
         Assert.Contains("text MessageTitle (0.0, 1.4): Delete Bundle", box);
         Assert.Contains("text ConfirmLabel (-1.4, -1.2): YES", box);
@@ -84,7 +86,7 @@ public class SettingsTests
         {
             var host = new Host(server.port);
             host.Prefs("\"purchasedBundles\":1", SAVED_BUNDLE);
-            var output = host.Run("tap SettingsButton", "tap EditBundleButton", "tap Item #2", "tap PreviewItemButton", "wait 0.3", "look");
+            var output = host.Run("tap SettingsButton", "tap EditBundleButton", "tap Item #0", "tap PreviewItemButton", "wait 0.3", "look");
             Assert.Contains("Download Custom Clip: Hello sea", output);
             Assert.Contains("Talking/Text: (En) Hello sea", output);
             Assert.Matches(@"text AnswerText \(0\.0, 2\.5\) alpha 0\.\d+: Hello sea", Host.Screen(output));

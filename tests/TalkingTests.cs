@@ -81,6 +81,7 @@ public class TalkingTests
         Assert.Contains("GoogleAnalyticsV4 would send screen Main", output);
         Assert.Contains("GoogleAnalyticsV4 would send event Talking/Text: () ... (0)", output);
         Assert.Contains("GoogleAnalyticsV4 would send event App/FPS: 45 - 60 (0)", output);
-        Assert.EndsWith("App/Pull Count: 0 - 10\n", output);
+        Assert.Contains("GoogleAnalyticsV4 would send session end", output);
+        Assert.EndsWith("GoogleAnalyticsV4 would send event App/Pull Count: 0 - 10 (0)\n", output);
     }
 }

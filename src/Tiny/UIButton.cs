@@ -94,7 +94,7 @@ public class UIButton : MonoBehaviour
 
     /// <summary>
     /// Applies the scale for the current state each frame. The collider is resized whenever the
-    /// scale changes, using old/new relative to the default size.
+    /// scale changes, so that it keeps its default world size.
     /// </summary>
     void AdjustScale ()
     {
@@ -104,7 +104,7 @@ public class UIButton : MonoBehaviour
         // The check for a scale above zero avoids dividing by zero when a state scale is set to 0.
         if (buttonScale != oldScale && buttonScale > 0)
         {
-            float factor = oldScale / buttonScale;
+            float factor = defaultScale / buttonScale;
             colliderSize = defaultColliderSize * factor;
         }
     }
