@@ -127,11 +127,7 @@ public class InProcessTests
     public void TextsFollowTheLanguageWithParametersOptionsAndReplace()
     {
         Load();
-        Localize.LoadDefaultFile();
-        Localize.Load(new TextAsset("KEY;en;de\nGREETING;Hello $0 and $1;Hallo $0 und $1\nSETTINGS;Settings;Einstellungen\n"));
-        Localize.RebuildActiveDatabase();
-        Assert.Equal("Hello Sea and Shell", Localize.Text("GREETING", "Sea", "Shell"));
-        Assert.Equal("HELLO SEA AND $1", Localize.Text("GREETING", Localize.TextOptions.uppercase, "Sea"));
+        Assert.Equal("THE NAME NEEDS AT LEAST 3 CHARACTERS", Localize.Text("VALIDATE_NAME_TOO_SHORT", Localize.TextOptions.uppercase));
         Assert.Equal("save", Localize.Text("$SAVE", Localize.TextOptions.lowercase));
         Assert.Equal("NO_SUCH_KEY", Localize.Text("NO_SUCH_KEY"));
         Assert.Equal("Press Save, Sea", Localize.Replace("Press $SAVE, $0", "Sea"));
@@ -146,7 +142,7 @@ public class InProcessTests
             Assert.Equal("Einstellungen", Find<TextMeshPro>("SettingsButtonLabel").text);
             Assert.Equal("Neuigkeiten", Find<TextMeshPro>("NewsTitle").text);
             Assert.Equal(38, sign.mesh.vertices.Length);
-            Assert.Equal("Hallo Sea und Shell", Localize.Text("GREETING", "Sea", "Shell"));
+            Assert.Equal("Speichern, Sea", Localize.Replace("$SAVE, $0", "Sea"));
         }
         finally
         {

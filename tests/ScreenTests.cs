@@ -10,13 +10,12 @@ public class ScreenTests
         host.environment["LC_ALL"] = "de_DE.UTF-8";
         var output = host.Run("look", "key Escape", "tap SettingsButton", "look");
         Assert.Contains("auto detected language: De", output);
-        Assert.Contains("Warning: language not supported: German", output);
-        Assert.Contains("OnLanguageSwitch: English", output);
+        Assert.Contains("OnLanguageSwitch: German", output);
         var start = Host.Screen(output, 1);
-        Assert.Contains("text InstructionsText (0.0, 4.5): Pull the flap and let go!", start);
-        Assert.Contains("text NewsTitle (0.0, 3.0): News", start);
+        Assert.Contains("text InstructionsText (0.0, 4.5): Zieh an der Lasche und lass los!", start);
+        Assert.Contains("text NewsTitle (0.0, 3.0): Neuigkeiten", start);
         var settings = Host.Screen(output, 2);
-        Assert.Contains("text SettingsTitle (0.0, 5.2): Settings", settings);
+        Assert.Contains("text SettingsTitle (0.0, 5.2): Einstellungen", settings);
         Assert.Contains("text LanguageDeTooltip (-2.4, 3.3): Deutsch", settings);
     }
 

@@ -28,6 +28,14 @@ public class SettingsTests
         Assert.DoesNotContain("DefaultNegativeTooltip", Host.Screen(output));
         Assert.Equal("1", host.Pref("mute"));
         Assert.DoesNotContain("loaded", After(output, "tap CloseSettings"));
+
+        using (var server = new Server())
+        {
+            host.Map(server.port, server.port, server.port);
+            output = host.Run("tap SettingsButton", "tap LanguageIt", "tap CloseSettings", "wait 1", "drag Flap 0 -2");
+            Assert.Contains("bundle downloaded: DefaultPositive;Positivo;It;4;default", output);
+            Assert.Matches(@"(?m)^Talking/Text: \(It\) (Sì, certamente\.|Ma certo!|Senza dubbio\.|Le stelle dicono di sì\.|Forse\.|Chiedi più tardi\.|Chi lo sa\?|La marea lo dirà\.)$", output);
+        }
     }
 
     [Fact]
