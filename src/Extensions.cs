@@ -137,7 +137,10 @@ public static class Extensions
     /// </summary>
     public static string ToHexStringRGB(this Color color)
     {
-        return string.Format("{0:X2}{1:X2}{2:X2}", (int)(Mathf.Clamp01(color.r) * 255 + 0.5f), (int)(Mathf.Clamp01(color.g) * 255 + 0.5f), (int)(Mathf.Clamp01(color.b) * 255 + 0.5f));
+        return string.Format("{0:X2}{1:X2}{2:X2}",
+            (int)(Mathf.Clamp01(color.r) * 255 + 0.5f),
+            (int)(Mathf.Clamp01(color.g) * 255 + 0.5f),
+            (int)(Mathf.Clamp01(color.b) * 255 + 0.5f));
     }
 
     public static Vector2 ScreenToGUIPoint(this Camera camera, Vector2 screenPoint)

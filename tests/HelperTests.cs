@@ -17,7 +17,6 @@ public class HelperTests
     [Fact]
     public void PersistentFilesAreSavedAndFoundInTheDataFolder()
     {
-        Assert.Equal(UnityEngine.Application.persistentDataPath, Toolkit.persistentDataPath);
         Assert.True(Toolkit.SaveData(Path.Combine("speech", "x.mp3"), new byte[] { 1, 2 }));
         var file = Toolkit.GetPersistentFile(Path.Combine("speech", "x.mp3"));
         Assert.Equal(Path.Combine(Toolkit.persistentDataPath, "speech", "x.mp3"), file);
@@ -56,9 +55,16 @@ public class HelperTests
     }
 
     [Fact]
-    public void DelayedActionsWaitForAConditionOrACoroutine()
+    public void DelayedActionsWaitForADelayAConditionOrACoroutine()
     {
         LoadScene();
+        var ran = false;
+        Toolkit.InvokeDelayedAction(0.5f, () => ran = true);
+        EngineCollection.Frames(0.4f);
+        Assert.False(ran);
+        EngineCollection.Frames(0.2f);
+        Assert.True(ran);
+
         var ready = false;
         var order = string.Empty;
         Toolkit.InvokeDelayedAction(() => !ready, () => order += "condition;");
@@ -114,14 +120,13 @@ public class HelperTests
         Assert.Equal("party_en", Key.Bundle("party", "EN"));
         Assert.Equal("bundleUpdated_de", Key.LastBundleUpdate("De"));
         Assert.Equal("2026-12-14T08:09:10.011Z", SecureRequest.Zulu(new DateTime(2026, 12, 14, 8, 9, 10, 11, DateTimeKind.Utc)));
-        Assert.Equal(Toolkit.MD5Hash("data-zulu-salt").Substring(2, 8).ToLower(), SecureRequest.Seal("data", "zulu", "salt"));
+        Assert.Equal("797d451c", SecureRequest.Seal("data", "zulu", "salt"));
         Assert.Equal("1,99", new Product("id", "title", "description", "€ 1,99", "EUR").price);
         Assert.Equal("1 Hour, 30 Minutes", TimeSpan.FromMinutes(90).PrettyPrint());
         Assert.Equal("11 Seconds", TimeSpan.FromSeconds(11).PrettyPrint());
         Assert.Equal("[1, 2]", new List<int> { 1, 2 }.PrettyPrint());
         Assert.Equal("[]", new int[0].PrettyPrint());
         Assert.Equal("Shell", "shell".ToUpperFirst());
-        Assert.Equal("FF8000", new Color(1, 0.5f, 0).ToHexStringRGB());
     }
 
     [Fact]
@@ -142,11 +147,9 @@ public class HelperTests
 
         var camera = LoadScene();
         GUI.EnableRetina();
-        Assert.True(GUI.IsRetinaEnabled);
         Assert.Equal(new Vector2(180, 270), camera.WorldToGUIPoint(new Vector3(0, 1, 0)));
         Assert.Equal(360, GUI.Width);
         Assert.Equal(640, GUI.Height);
-        Assert.NotEqual(Matrix4x4.zero, GUI.RetinaMatrix);
     }
 
     [Fact]

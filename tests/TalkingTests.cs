@@ -29,15 +29,18 @@ public class TalkingTests
             var clips = Directory.GetFiles(Path.Combine(host.data, "speech", "default", "en")).Length;
             Assert.InRange(clips, 10, 11);
 
-            var second = host.Run("drag Flap 0 -2", "drag Flap 0 -2", "drag Flap 0 -2");
+            var second = host.Run(Enumerable.Repeat("drag Flap 0 -2", 10).ToArray());
             var start = second.Substring(0, second.IndexOf("> drag"));
             Assert.Contains("loaded 12 entries", start);
             Assert.Contains("loaded " + clips + " clips", start);
             Assert.DoesNotContain("downloading remote file", start);
             Assert.DoesNotContain("Talking/Fallback", second);
             var said = System.Text.RegularExpressions.Regex.Matches(second, @"(?m)^Talking/Text: \(En\) (.*)$").Select(m => m.Groups[1].Value).ToArray();
-            Assert.Equal(3, said.Distinct().Count());
+            var cached = System.Text.RegularExpressions.Regex.Matches(second, @"picking from (\d+) cached entries").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+            Assert.Equal(10, said.Length);
             Assert.All(said, answer => Assert.Contains(answer, serverAnswers));
+            // The history keeps the last answers, under half the cached entries; none of them repeats.
+            for (var i = 1; i < said.Length; i++) Assert.DoesNotContain(said[i], said.Take(i).TakeLast(cached[i] / 2 - 1));
         }
     }
 

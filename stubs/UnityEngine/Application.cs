@@ -18,17 +18,17 @@ namespace UnityEngine
 {
     public enum RuntimePlatform { Android = 11 }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     public enum SystemLanguage
     {
         Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian,
         Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean,
         Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian,
-        Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown
+        Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, Unknown
     }
 
-    public enum DeviceType { Unknown, Handheld }
+    public enum DeviceType { Handheld }
 
     public static class Application
     {

@@ -5,9 +5,9 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum AudioType { UNKNOWN, ACC, AIFF, IT, MOD, MPEG, OGGVORBIS, S3M, WAV, XM, XMA, VAG }
+    public enum AudioType { MPEG }
 
-    public enum AudioDataLoadState { Unloaded, Loading, Loaded, Failed }
+    public enum AudioDataLoadState { Loading, Loaded }
 
     public class AudioClip : Object
     {

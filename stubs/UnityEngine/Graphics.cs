@@ -6,12 +6,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+    public enum ShadowCastingMode { Off }
 }
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { RGBA32 = 4 }
 
     public class Texture : Object
     {
@@ -101,11 +101,11 @@ namespace UnityEngine
         public Color color = Color.white;
     }
 
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum FontStyle { }
 
-    public enum TextAlignment { Left, Center, Right }
+    public enum TextAlignment { }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { }
 
     [RequireComponent(typeof(MeshRenderer))]
     public class TextMesh : Component
@@ -176,7 +176,7 @@ namespace TMPro
 {
     using UnityEngine;
 
-    public enum FontStyles { Normal = 0, Bold = 1, Italic = 2 }
+    public enum FontStyles { Normal = 0, Bold = 1 }
 
     [RequireComponent(typeof(MeshRenderer))]
     public class TextMeshPro : MonoBehaviour

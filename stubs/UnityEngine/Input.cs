@@ -9,7 +9,7 @@ namespace UnityEngine
 {
     public enum ScreenOrientation
     {
-        Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = LandscapeLeft
+        Unknown, Portrait, LandscapeLeft, LandscapeRight, Landscape = LandscapeLeft
     }
 
     public static class Screen
@@ -163,7 +163,7 @@ namespace UnityEngine
         }
     }
 
-    public enum TouchScreenKeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress }
+    public enum TouchScreenKeyboardType { ASCIICapable }
 
     public class TouchScreenKeyboard
     {

@@ -77,7 +77,6 @@ namespace UnityEngine
                 var ez = (float)Math.Atan2(2 * (w * z + x * y), 1 - 2 * (x * x + z * z));
                 return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
             }
-            set { this = Euler(value); }
         }
 
         static float Wrap(float degrees)

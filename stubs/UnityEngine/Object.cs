@@ -9,7 +9,7 @@ using System.Reflection;
 namespace UnityEngine
 {
     [Flags]
-    public enum HideFlags { None = 0, HideInInspector = 2, NotEditable = 8 }
+    public enum HideFlags { HideInInspector = 2, NotEditable = 8 }
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
