@@ -170,7 +170,7 @@ public class InProcessTests
 
         var both = MessageBoxController.Show("Title", "Message", "Yes", "No", () => said += ",yes", () => said += ",no");
         Assert.True(both.confirmButton.activeSelf && both.cancelButton.activeSelf);
-        Assert.Equal("dialog", both.GetComponent<UIDialog>() == UIDialog.TopDialog ? "dialog" : "not on top");
+        Assert.Equal(UIDialog.TopDialog, both.GetComponent<UIDialog>());
         both.Cancel();
         Assert.Equal("back,no", said);
         Engine.Frame(1 / 60f);

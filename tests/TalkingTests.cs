@@ -34,6 +34,7 @@ public class TalkingTests
             Assert.Contains("loaded 12 entries", start);
             Assert.Contains("loaded " + clips + " clips", start);
             Assert.DoesNotContain("downloading remote file", start);
+            Assert.DoesNotContain("Download Bundle Update", start);
             Assert.DoesNotContain("Talking/Fallback", second);
             var said = System.Text.RegularExpressions.Regex.Matches(second, @"(?m)^Talking/Text: \(En\) (.*)$").Select(m => m.Groups[1].Value).ToArray();
             var cached = System.Text.RegularExpressions.Regex.Matches(second, @"picking from (\d+) cached entries").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
