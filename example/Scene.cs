@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Prime31;
 using Tiny;
@@ -25,8 +24,7 @@ public static class Scene {
         camera.transform.position = new Vector3(0, 0, -10);
         camera.GetComponent<Camera>().orthographicSize = 6.4f;
 
-        var localize = Make("Localize", null, 0, 0, typeof(Localize)).GetComponent<Localize>();
-        localize.localizations = new[] { new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "localize.csv"))) };
+        Make("Localize", null, 0, 0, typeof(Localize));
 
         var ads = Make("Ads", null, 0, 0, typeof(AdsManager), typeof(AdMobController), typeof(ChartboostController));
         ads.GetComponent<AdsManager>().adPopupPullCount = 10;

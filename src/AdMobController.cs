@@ -106,9 +106,10 @@ public class AdMobController : Singelton<AdMobController>, DisplayableAd
 			ShowBanner();
 		}
 
-		// Recreates the banner when the screen orientation differs from the one at creation time;
-		// ShowBanner then records the new orientation, which stops the loop.
-		if (showingBanner && showAdOrientation != ScreenOrientation.Unknown && showAdOrientation != Screen.orientation) {
+		// With reloadOnOrientationChange, recreates the banner when the screen orientation differs
+		// from the one at creation time; ShowBanner then records the new orientation, which stops
+		// the loop.
+		if (reloadOnOrientationChange && showingBanner && showAdOrientation != ScreenOrientation.Unknown && showAdOrientation != Screen.orientation) {
 			HideBanner ();
 			ShowBanner ();
 		}

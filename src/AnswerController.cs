@@ -98,7 +98,8 @@ public class AnswerController : Singelton<AnswerController> {
 	
 	/// <summary>
 	/// Averages the absolute level of every resolution-th sample after skipping the first skip
-	/// seconds; at 44100 Hz with 0.15/0.05/0.01 that reads 8820 samples and checks 20 of them.
+	/// seconds; at 44100 Hz with 0.15/0.05/0.01 that reads 8820 samples (of a power-of-two array, as
+	/// GetOutputData needs) and checks 20 of them.
 	/// </summary>
 	private float AvrgSamples(float duration, float skip = 0, float resolution = 0.01f)
 	{
@@ -110,13 +111,13 @@ public class AnswerController : Singelton<AnswerController> {
 		var skipSample = (int)(skip * lengthSample);
 		var resolutionSample = (int)(resolution * lengthSample);
 		
-		var data = new float[skipSample + durationSample];
+		var data = new float[Mathf.NextPowerOfTwo(skipSample + durationSample)];
 		audioSource.GetOutputData(data, 0);
 		
 		var avrg = 0f;
 		var c = 0;
 		
-		for (var i = skipSample; i < data.Length; i += resolutionSample) {
+		for (var i = skipSample; i < skipSample + durationSample; i += resolutionSample) {
 			var sample = data[i];
 			c++;
 			avrg += Mathf.Abs(sample);

@@ -633,9 +633,9 @@ public static class BundleManager
             {
 
                 // sometimes file returned is corrupted and can't be loaded.
-                // ignore too small files..
+                // ignore error answers and too small files..
                 //
-                if (www.bytes.Length >= MIN_CLIP_FILE_SIZE)
+                if (www.error == null && www.bytes.Length >= MIN_CLIP_FILE_SIZE)
                 {
                     SaveToCache(entry, www.bytes);
                 }

@@ -113,11 +113,11 @@ public class CustomBundlesController : MonoBehaviour {
 	}
 	
 	private void Purchase() {
-		// The spinner hides the buttons until the product request fails; on success it stays as it
-		// is.
+		// The spinner hides the buttons until the product request answers.
 		this.activity = true;
 		
 		PurchaseManager.RequestNextCustomBundleProduct(product => {
+			this.activity = false;
 			var amount = product.currency + " " + product.price;
 			
 			MessageBoxController.Show(Localize.Text("BUY_CUSTOM_TITLE"), product.description, amount, Localize.Text("CANCEL"), () => {

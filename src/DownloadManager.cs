@@ -29,11 +29,12 @@ public static class DownloadManager
             {
                 Debug.LogWarning(www.error);
             }
-            if (completion != null)
+            if (completion != null && www.error == null)
             {
-                // Called even on error, with whatever texture the request returns.
+                // Called only on success, so a failed URL is downloaded again on the next call.
                 completion(www.texture);
             }
+            www.Dispose();
         }
     }
 

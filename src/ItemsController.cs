@@ -26,8 +26,8 @@ public class ItemsController : Singelton<ItemsController> {
     }
 
     /// <summary>
-    /// Relayout is deferred to Update after changes, so rows destroyed with Destroy are already
-    /// gone when indices are renumbered; the selection is cleared.
+    /// Relayout is deferred to Update after changes, so removed rows are already out of the list
+    /// when indices are renumbered; the selection is cleared.
     /// </summary>
     void Update() {
         if (dirty) {
@@ -74,6 +74,9 @@ public class ItemsController : Singelton<ItemsController> {
     public void Remove(int index) {
         Debug.Log("remove " + index);
         Destroy(items[index].gameObject);
+        // Destroy waits for the end of the frame; detached now, the row is left out of a relayout
+        // later in this frame.
+        items[index].transform.parent = null;
         dirty = true;
     }
 

@@ -43,7 +43,7 @@ public class Localize : MonoBehaviour {
         AddLanguageCode("is", SystemLanguage.Icelandic);
         AddLanguageCode("id", SystemLanguage.Indonesian);
         AddLanguageCode("it", SystemLanguage.Italian);
-        AddLanguageCode("jp", SystemLanguage.Japanese);
+        AddLanguageCode("ja", SystemLanguage.Japanese);
         AddLanguageCode("ko", SystemLanguage.Korean);
         AddLanguageCode("lv", SystemLanguage.Latvian);
         AddLanguageCode("lt", SystemLanguage.Lithuanian);
@@ -80,9 +80,9 @@ public class Localize : MonoBehaviour {
         set {
             if (_language != value) {
                 _language = value;
-                // an unsupported language is still stored but nothing is rebuilt; ActiveLanguage
-                // then reports the default
-                if (supportedLanguages.Contains(_language)) RebuildActiveDatabase();
+                // an unsupported language is still stored; ActiveLanguage then reports the default,
+                // and the rebuild switches the texts to it
+                RebuildActiveDatabase();
             }
         }
     }
@@ -99,8 +99,8 @@ public class Localize : MonoBehaviour {
     }
 
     void Awake() {
-        // only a newly loaded inspector file triggers a rebuild, so objects with no new files skip
-        // the broadcast
+        // only a newly loaded file triggers a rebuild, so objects with no new files skip the
+        // broadcast
         if (ReloadLocalizations()) {
             RebuildActiveDatabase();
         }
@@ -109,13 +109,12 @@ public class Localize : MonoBehaviour {
     // loads the default file localize.csv from any "Resources" folder
     // loads all files assigned to the localization in the inspector
     // already loaded files are ignored
-    // returns true if any of the assigned files has been loaded
+    // returns true if the default file or any of the assigned files has been loaded
     // ideal place to call after modifying the current language
     public bool ReloadLocalizations() {
         // the default file is loaded once per Reset(), before the inspector files, so their rows
         // override it
-        if (allLocalizedData == null) LoadDefaultFile();
-        bool result = false;
+        bool result = allLocalizedData == null && LoadDefaultFile();
         if (localizations != null) {
             foreach (var json in localizations) {
                 result |= Load(json);
@@ -235,9 +234,8 @@ public class Localize : MonoBehaviour {
 
     // applies format to the string
     static string ApplyTextParams(string text, params string[] values) {
-        for (int i = 0; i < values.Length; i++) {
-            // replacement runs from $0 upward, so with ten or more values "$1" also consumes the
-            // start of "$10" before it is reached
+        for (int i = values.Length - 1; i >= 0; i--) {
+            // replacement runs from the highest number down, so "$10" is replaced before "$1"
             text = text.Replace("$" + i, values[i]);
         }
         return text;
@@ -275,6 +273,8 @@ public class Localize : MonoBehaviour {
     public static string Replace(string text, params string[] values) {
         if (text.Contains("$")) {
             string[] keys = FindKeys(text);
+            // longer keys first, so replacing "score" leaves "$scoreMax" whole
+            Array.Sort(keys, (a, b) => b.Length.CompareTo(a.Length));
             foreach (var k in keys) {
                 // keys are substituted before numbered params, so a key starting with a digit
                 // competes with $0, $1 and so on

@@ -19,7 +19,7 @@ public class RateController : Singelton<RateController> {
         Analytics.LogEvent("App", "Rate", "" + RateStarAction.rating);
         RateManager.rated = true;
 		if (RateStarAction.rating == 5) {
-			var url = "market://details?id=" + BundleInfo.bundleIdentifier;
+			var url = Application.platform == RuntimePlatform.IPhonePlayer ? iosRateURL : "market://details?id=" + BundleInfo.bundleIdentifier;
 			Analytics.Log("open: " + url);
 			Application.OpenURL(url);
 		}

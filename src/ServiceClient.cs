@@ -137,14 +137,13 @@ public class ServiceClient
 		WWW www = CreateRequest (url, service, request);
 		yield return www;
 
-		// In the editor the yield on WWW can resume early, so this waits until the download is
-		// really done.
-		while (Application.isEditor && !www.isDone) {
+		// In the editor the yield on WWW can resume early, and the blocking variant does not wait on
+		// it at all, so this waits until the download is really done.
+		while (!www.isDone) {
 			yield return null;
 		}
 
-		// Fallback result: it is kept if decoding yields null, and an alert is still shown on a
-		// null decode only through the exception catch below.
+		// Fallback result: it is kept if decoding yields null.
 		JSONResult<T> jsonResult = new JSONResult<T> (default(T), new JSONAlert (true, Localize.Text ("ERROR"), Localize.Text ("ERROR_REQUEST")), ERROR_CODE_REQUEST_FAILED);
 
 		if (www.error != null) {
@@ -155,8 +154,10 @@ public class ServiceClient
 				Analytics.LogWarning ("offline");
 			} else if (url != baseURL || NextBaseURL ()) {	// jump to next service url
 				// The retry takes over the callback, so this attempt must end without calling
-				// result, or the caller would get two results.
-				Toolkit.StartCoroutine (_ExecuteRequest<T> (service, request, result, handleAlerts));
+				// result, or the caller would get two results. It runs inside this coroutine, so
+				// the blocking variant drives it too.
+				var retry = _ExecuteRequest<T> (service, request, result, handleAlerts);
+				while (retry.MoveNext ()) yield return retry.Current;
 				yield break;	// do not call result!!
 			} else {
 				Analytics.LogWarning ("request failed: " + url);
@@ -164,12 +165,10 @@ public class ServiceClient
 			}
 		} else {
 			String json = www.text;
-			jsonResult = Tiny.Json.Decode<JSONResult<T>> (json);
+			jsonResult = Tiny.Json.Decode<JSONResult<T>> (json) ?? jsonResult;
 		}
 
 		try {
-			// A null decoded result skips the callback, and the alert check below then throws and
-			// is logged.
 			if (result != null && jsonResult != null) {
 				result (jsonResult);
 			}
@@ -189,9 +188,7 @@ public class ServiceClient
 	}
 
 	/// <summary>
-	/// Blocking variant: drives the coroutine by hand until the callback fires. A retry started
-	/// through Toolkit.StartCoroutine sets asyncResult on a different iterator, so this loop keeps
-	/// running.
+	/// Blocking variant: drives the coroutine by hand, retries included, until the callback fires.
 	/// </summary>
 	public static JSONResult<T> ExecuteRequest<T> (String service, JSONRequest request, bool handleAlerts)
 	{

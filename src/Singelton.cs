@@ -94,9 +94,9 @@ public class Singelton<T> : MonoBehaviour where T : MonoBehaviour {
 		// if there is more than one MonoBehaviour in scene delete self
 		if (IsInstantiated) {
 			DontDestroyOnLoad(this);
-			// counts every live object of this exact type; any extra copy removes its whole
-			// GameObject and returns false.
-			if (FindObjectsOfType(this.GetType()).Length > 1)
+			// counts every live object of this exact type; any extra copy but the instance removes
+			// its whole GameObject and returns false.
+			if (instance != this && FindObjectsOfType(this.GetType()).Length > 1)
 			{
 				Destroy(this.gameObject);
 				// if one of the others was the what the Class is all about

@@ -431,7 +431,7 @@ public static class Toolkit {
 		if(source != null){
 			// Ends any running fade on this source so two fades do not fight over its volume.
 			StopFadingVolume(source);
-			StartCoroutine(_FadeVolume(source, startVolume, endVolume, duration, stop));
+			fadingSources[source] = StartCoroutine(_FadeVolume(source, startVolume, endVolume, duration, stop));
 		}
 	}
 

@@ -10,9 +10,9 @@ public class TreasureRayEffect : MonoBehaviour {
 	private float age;
 	
 	void Update () {
-		// Age comes from absolute game time, so the effect plays once per scene load and then
-		// deactivates itself.
-		age = Time.time - delay;
+		// Age comes from the game time since the scene loaded, so the effect plays once per scene
+		// load and then deactivates itself.
+		age = Time.timeSinceLevelLoad - delay;
 		
 		if (age < 0) {
 			return;

@@ -46,6 +46,14 @@ public class HelperTests
         Assert.Equal("next", source.clip.name);
         Assert.Equal(1, source.volume);
 
+        // A fade-in ends the fade-out still running on the same source.
+        Toolkit.FadeOut(source, 1);
+        EngineCollection.Frames(0.2f);
+        Toolkit.FadeIn(source.clip, source, true, 0.8f, 0.5f);
+        EngineCollection.Frames(1);
+        Assert.True(source.isPlaying);
+        Assert.Equal(0.8f, source.volume);
+
         Toolkit.StopAudioClip(source, clip);
         Assert.True(source.isPlaying);
         Toolkit.StopAudioClip(source);
@@ -157,8 +165,11 @@ public class HelperTests
     {
         LoadScene();
         var png = Path.Combine(new Host().data, "fish.png");
-        File.WriteAllBytes(png, new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R', 0, 0, 0, 16, 0, 0, 0, 8 });
         var url = "file://" + png;
+        Assert.Null(DownloadManager.CachedTexture(url));
+        EngineCollection.Frames(0.1f);
+        File.WriteAllBytes(png, new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R', 0, 0, 0, 16, 0, 0, 0, 8 });
+        // The failed download is not cached, so the next call downloads again.
         Assert.Null(DownloadManager.CachedTexture(url));
         EngineCollection.Frames(0.1f);
         var texture = DownloadManager.CachedTexture(url);

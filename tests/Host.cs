@@ -115,3 +115,35 @@ sealed class Server : IDisposable
         process.Dispose();
     }
 }
+
+/// <summary>
+/// A server on a free loopback port that answers every request with an HTTP error and a page of
+/// text, stopped when disposed.
+/// </summary>
+sealed class ErrorServer : IDisposable
+{
+    public readonly int port = Host.FreePort();
+    readonly HttpListener listener = new HttpListener();
+
+    public ErrorServer()
+    {
+        listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        listener.Start();
+        Task.Run(async () =>
+        {
+            while (listener.IsListening)
+            {
+                var context = await listener.GetContextAsync();
+                context.Response.StatusCode = 500;
+                var page = System.Text.Encoding.UTF8.GetBytes("<html><body><h1>500 Internal Server Error</h1><p>The server could not answer this request.</p></body></html>");
+                context.Response.OutputStream.Write(page);
+                context.Response.Close();
+            }
+        });
+    }
+
+    public void Dispose()
+    {
+        listener.Close();
+    }
+}

@@ -50,6 +50,17 @@ public class InProcessTests
     }
 
     [Fact]
+    public void RemovedAnswerRowIsLeftOutOfTheRenumbering()
+    {
+        Load();
+        EditBundleController.Instance.Show(new Bundle("Custom0", "En", "Shells", true) { items = new List<string> { "Hello sea", "Deep blue", "Low tide" } });
+        Engine.Frame(1 / 60f);
+        ItemsController.Instance.Remove(0);
+        Engine.Frame(1 / 60f);
+        Assert.Equal(new[] { "Item #0: Deep blue", "Item #1: Low tide" }, ItemsController.Instance.items.Select(i => i.name + ": " + i.text));
+    }
+
+    [Fact]
     public void BubblesRunAndTheMusicDucksWhileTheAnswerSounds()
     {
         Load();
@@ -121,6 +132,11 @@ public class InProcessTests
         Run("wait 5.5");
         Assert.True(splash == null);
         Assert.False(Find<Transform>("TreasureRay").gameObject.activeSelf);
+
+        // A scene loaded later plays the treasure ray again.
+        Load();
+        Run("wait 2");
+        Assert.InRange(Find<SpriteRenderer>("TreasureRay").color.a, 0.1f, 0.5f);
     }
 
     [Fact]
@@ -131,6 +147,8 @@ public class InProcessTests
         Assert.Equal("save", Localize.Text("$SAVE", Localize.TextOptions.lowercase));
         Assert.Equal("NO_SUCH_KEY", Localize.Text("NO_SUCH_KEY"));
         Assert.Equal("Press Save, Sea", Localize.Replace("Press $SAVE, $0", "Sea"));
+        Assert.Equal("Delete? Delete Bundle", Localize.Replace("$DELETE? $DELETE_BUNDLE"));
+        Assert.True(Localize.Load(new TextAsset("KEY;en;ja\nGREETING;Hello;Konnichiwa")));
 
         Toolkit.FindObjectOfType<NewsController>(true).GetComponent<UIDialog>().Show();
         Engine.Frame(1 / 60f);
@@ -183,15 +201,35 @@ public class InProcessTests
         Assert.Equal(2, Toolkit.FindObjectsOfType<MessageBoxController>().Length);
     }
 
+    static void Map(params int[] ports)
+    {
+        var host = new Host();
+        host.Map(ports);
+        Environment.SetEnvironmentVariable("WWW_URL_MAP", host.environment["WWW_URL_MAP"]);
+    }
+
+    static JSONResult<Bundle> BlockingGetBundle(string bundleId, string language)
+    {
+        var request = Task.Run(() => ServiceClient.GetBundle(bundleId, language));
+        Assert.True(request.Wait(30000), "the blocking request returns");
+        return request.Result;
+    }
+
     [Fact]
     public void BlockingGetBundleReturnsTheServersAnswer()
     {
         using (var server = new Server())
         {
             var map = Environment.GetEnvironmentVariable("WWW_URL_MAP");
-            Environment.SetEnvironmentVariable("WWW_URL_MAP", new Host(server.port).environment["WWW_URL_MAP"]);
             try
             {
+                // A failed request moves through every base URL, then ends in an error at the first.
+                Map(Host.FreePort(), Host.FreePort(), Host.FreePort());
+                Assert.Equal(1, BlockingGetBundle("DefaultNegative", "De").errorCode);
+                Map(Host.FreePort(), server.port, server.port);
+                Assert.Equal("DefaultNegative;Negativ;De;4;default", BlockingGetBundle("DefaultNegative", "De").payload.ToString());
+
+                Map(server.port, server.port, server.port);
                 var bundle = ServiceClient.GetBundle("DefaultNegative", "De");
                 Assert.Null(bundle.errorCode);
                 Assert.Equal("DefaultNegative;Negativ;De;4;default", bundle.payload.ToString());

@@ -75,6 +75,15 @@ public class TalkingTests
         Assert.Contains("couldn't update bundle: DefaultNeutral\nerror:2", output);
         Assert.DoesNotContain("switched base url", output);
         Assert.Contains(prepackaged, offline.Pref("DefaultNeutral_en"));
+
+        using (var server = new ErrorServer())
+        {
+            var failing = new Host(server.port);
+            output = failing.Run("wait 0.5");
+            Assert.Contains("downloading remote file", output);
+            Assert.Contains("couldn't load", output);
+            Assert.False(Directory.Exists(Path.Combine(failing.data, "speech")));
+        }
     }
 
     [Fact]

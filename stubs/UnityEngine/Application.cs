@@ -16,7 +16,7 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { Android = 11 }
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
 
     public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
@@ -262,6 +262,11 @@ namespace UnityEngine
         public Texture2D texture { get { return Texture2D.FromImage(bytes); } }
 
         public AudioClip GetAudioClipCompressed(bool threeD) { return AudioClip.FromWav(bytes); }
+
+        /// <summary>
+        /// Nothing native to release here.
+        /// </summary>
+        public void Dispose() { }
     }
 
     public static class SystemInfo

@@ -123,10 +123,16 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// The clip's samples from the play position on, at the source's volume.
+        /// The clip's samples from the play position on, at the source's volume; as in the engine,
+        /// an array length that is not a power of two is refused with an error.
         /// </summary>
         public void GetOutputData(float[] samples, int channel)
         {
+            if ((samples.Length & (samples.Length - 1)) != 0)
+            {
+                Debug.LogError("GetOutputData: the array length must be a power of two");
+                return;
+            }
             var position = clip == null ? 0 : (int)(time * clip.frequency);
             for (int i = 0; i < samples.Length; i++)
             {

@@ -13,6 +13,8 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
+        public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
+        internal static float levelLoadTime;
         internal static int frameCount;
     }
 
@@ -88,6 +90,7 @@ namespace UnityEngine
         static void LoadScene()
         {
             loadPending = false;
+            Time.levelLoadTime = Time.time;
             foreach (var root in Roots()) if (!root.kept) DestroyNow(root);
             building = true;
             try

@@ -153,6 +153,7 @@ namespace UnityEngine
         public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
         public static float Clamp01(float value) { return Clamp(value, 0, 1); }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
+        public static int NextPowerOfTwo(int value) { return (int)System.Numerics.BitOperations.RoundUpToPowerOf2((uint)value); }
     }
 
     public static class Random
