@@ -61,6 +61,49 @@ public class InProcessTests
     }
 
     [Fact]
+    public void FocusMovesToAnotherTextFieldAndOneWithoutAnErrorLineTakesText()
+    {
+        Load();
+        Toolkit.FindObjectOfType<CreateBundleController>(true).GetComponent<UIDialog>().Show();
+        var first = Find<UITextField>("NameField");
+        var second = UnityEngine.Object.Instantiate(first);
+        second.transform.parent = first.transform.parent;
+        UnityEngine.Object.DestroyImmediate(second.GetComponentsInChildren<TextMesh>(true)[2].gameObject);
+        Engine.Frame(1 / 60f);
+        UIComponent.firstResponder = first.gameObject;
+        EngineCollection.Frames(0.05f);
+        UIComponent.firstResponder = second.gameObject;
+        EngineCollection.Frames(0.05f);
+        Assert.Equal(second.gameObject, UIComponent.firstResponder);
+        Assert.True(TouchScreenKeyboard.Enter("Pearls"));
+        Engine.Frame(1 / 60f);
+        Assert.Equal("Pearls", second.text);
+    }
+
+    [Fact]
+    public void TextHelpersWrapALongFirstWordBlendBackInAndFollowAnEffectSwitch()
+    {
+        Load();
+        Assert.All(Find<TextNewline>("NewsText").BreakText("Unterwasserschatzkistendeckel auf").Split('\n'), line => Assert.Matches(@"^\S.{0,23}$", line));
+
+        Toolkit.FindObjectOfType<SettingsController>(true).GetComponent<UIDialog>().Show();
+        Engine.Frame(1 / 60f);
+        var version = Find<TextEffect>("Version");
+        version.type = TextEffect.EffectType.OUTLINE;
+        Engine.Frame(1 / 60f);
+        Assert.Equal(Enumerable.Repeat("v 2.21", 8), version.GetComponentsInChildren<TextMesh>().Where(t => t.name == "TextEffect").Select(t => t.text));
+
+        var blender = AnswerController.Instance.answerText.GetComponent<TextBlender>();
+        blender.BlendOut(0, true);
+        Run("wait 1.5");
+        Assert.False(blender.gameObject.activeSelf);
+        blender.gameObject.SetActive(true);
+        blender.BlendIn();
+        Run("wait 1.5");
+        Assert.True(blender.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void BubblesRunAndTheMusicDucksWhileTheAnswerSounds()
     {
         Load();
@@ -193,6 +236,15 @@ public class InProcessTests
         Assert.Equal("back,no", said);
         Engine.Frame(1 / 60f);
         Assert.Empty(Toolkit.FindObjectsOfType<MessageBoxController>());
+
+        // A box destroyed without Dispose leaves the stack, and the dialog under it shows again.
+        Toolkit.FindObjectOfType<SettingsController>(true).GetComponent<UIDialog>().Show();
+        var destroyed = MessageBoxController.Show("Title", "Message");
+        Engine.Frame(1 / 60f);
+        UnityEngine.Object.Destroy(destroyed.gameObject);
+        Engine.Frame(1 / 60f);
+        Assert.Equal("Settings", UIDialog.TopDialog.name);
+        Assert.True(UIDialog.TopDialog.IsShowing);
 
         AlertHelper.ShowAlert("Alert", "Same");
         AlertHelper.ShowAlert("Alert", "Same");

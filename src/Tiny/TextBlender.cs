@@ -82,6 +82,7 @@ namespace Tiny
 		public void BlendIn(float delay = 0)
 		{
 			this.delay = delay;
+			this.disableWhenDone = false;
 			from = this.color;
 			to = from;
 			// Only the alpha changes; RGB stays the current color.
@@ -102,6 +103,7 @@ namespace Tiny
 		public void BlendTo(Color color, float delay=0)
 		{
 			this.delay = delay;
+			this.disableWhenDone = false;
 			from = this.color;
 			to = color;
 			t = 0;

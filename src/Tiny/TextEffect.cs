@@ -67,10 +67,9 @@ namespace Tiny
 				if (System.Object.ReferenceEquals (this, other))
 					return true;
 
-				// fontStyle and the renderer fields are not compared, so a change to them alone
-				// does not refresh the children.
+				// The renderer fields are not compared; RendererState follows them.
 				return other.color == color && other.text == text && other.alignment == alignment && other.anchor == anchor && other.characterSize == characterSize
-				&& other.font == font && other.fontSize == fontSize && other.richText == richText && other.tabSize == tabSize && other.lineSpacing == lineSpacing && other.offsetZ == offsetZ;
+				&& other.font == font && other.fontSize == fontSize && other.fontStyle == fontStyle && other.richText == richText && other.tabSize == tabSize && other.lineSpacing == lineSpacing && other.offsetZ == offsetZ;
 			}
 
 			public override int GetHashCode ()
@@ -123,6 +122,9 @@ namespace Tiny
 			// spawn / desapwn childs
 			if (lastType != type) {
 				lastType = type;
+				// New children get the text and renderer state below.
+				lastTextMeshState = null;
+				lastRendererState = null;
 
 				switch (type) {
 				case EffectType.SHADOW:

@@ -130,9 +130,9 @@ public class TextNewline : MonoBehaviour
                 {
                     // Words longer than the whole line are always split here, even with hyphens
                     // off, so that no line overflows.
-                    if (!curLine.EndsWith(" ") && (!curLine.EndsWith("-") || curLine.EndsWith(" -")))
+                    if (curLine.Length > 0 && !curLine.EndsWith(" ") && (!curLine.EndsWith("-") || curLine.EndsWith(" -")))
                     {
-                        // Add some space before fraction
+                        // Add some space before fraction, unless it starts the line
                         curLine += " ";
                     }
 
@@ -240,9 +240,9 @@ public class TextNewline : MonoBehaviour
             {
                 int index = word.IndexOfAny(seperators);
 
-                // An existing '-' at or past shortestSyllable always splits the word, and the dash
-                // stays on the left fraction.
-                if (index >= shortestSyllable)
+                // An existing '-' at or past shortestSyllable splits the word where the left
+                // fraction fits a line, and the dash stays on the left fraction.
+                if (index >= shortestSyllable && index + 1 < maxCharacterInLine)
                 {
                     MonoBehaviour.print("hypen by seperator: " + word.Substring(0, index+1));
                     fractions.Add(word.Substring(0, index+1));

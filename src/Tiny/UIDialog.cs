@@ -61,6 +61,8 @@ public class UIDialog : MonoBehaviour
 
     void OnDestroy ()
     {
+        // A dialog destroyed without Dispose leaves the stack too, so the one underneath shows.
+        dialogStack.Remove(this);
         if (TopDialog != null && TopDialog != this)
         {
             TopDialog.Show();

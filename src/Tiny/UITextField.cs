@@ -138,11 +138,11 @@ namespace Tiny
         {
             get
             {
-                return (string)textProperty.GetValue(errorTextMesh, null);
+                return errorTextMesh == null ? null : (string)textProperty.GetValue(errorTextMesh, null);
             }
             set
             {
-                textProperty.SetValue(errorTextMesh, value, null);
+                if (errorTextMesh != null) textProperty.SetValue(errorTextMesh, value, null);
             }
         }
 
@@ -318,11 +318,12 @@ namespace Tiny
                 keyboard.active = false;
             }
 
-            // Also covers the user closing the keyboard from the system, which clears focus here.
+            // Also covers the user closing the keyboard from the system, which clears focus here
+            // unless it has already moved to another object.
             if (keyboard != null && !keyboard.active)
             {
                 keyboard = null;
-                UIComponent.firstResponder = null;
+                if (UIComponent.IsFirstResponder(gameObject)) UIComponent.firstResponder = null;
                 RemoveCursor();
             }
         }
