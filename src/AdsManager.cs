@@ -29,7 +29,7 @@ public class AdsManager : MonoBehaviour {
 		} else {
 			Analytics.LogWarning("no cached interstitial");
 			displayableAd.CacheInterstitial();
-            Analytics.LogEvent("Ads", "Cache Interstitial");
+            Analytics.LogEvent(Analytics.CATEGORY_ADS, Analytics.ACTION_ADS_CACHE_INTERSTITIAL);
 		}
 	}
 
@@ -42,6 +42,6 @@ public class AdsManager : MonoBehaviour {
 		while (displayableAd.IsShowingInterstitial()) yield return null;
 		Analytics.LogScreen(Analytics.Screen.Main);
 		displayableAd.CacheInterstitial();
-        Analytics.LogEvent("Ads", "Cache Interstitial");
+        Analytics.LogEvent(Analytics.CATEGORY_ADS, Analytics.ACTION_ADS_CACHE_INTERSTITIAL);
     }
 }

@@ -15,7 +15,7 @@ public static class AlertHelper {
 		
 		lastAlertHash = alertHash;
 		
-		Analytics.LogEvent("App", "Alert", title + "; " + message + " (" + confirmButton + "|" + cancelButton + ")");
+		Analytics.LogEvent(Analytics.CATEGORY_APP, Analytics.ACTION_APP_ALERT, title + "; " + message + " (" + confirmButton + "|" + cancelButton + ")");
 		MessageBoxController.Show(title, message, confirmButton, cancelButton, confirmAction, cancelAction);
 	}
 }

@@ -27,9 +27,9 @@ public static class BundleManager
     // ------------------------------------------------------------------
     static BundleManager()
     {
-        Analytics.LogEvent("Bundle Manager", "Persistent Data Path", Toolkit.persistentDataPath);
+        Analytics.LogEvent(Analytics.CATEGORY_BM, Analytics.ACTION_BM_PERSISTENT_DATA_PATH, Toolkit.persistentDataPath);
 
-        language = PlayerPrefs.GetString("language");
+        language = PlayerPrefs.GetString(Key.LANGUAGE);
 
         if (string.IsNullOrEmpty(language))
         {
@@ -42,7 +42,7 @@ public static class BundleManager
             Analytics.Log("loaded language: " + language);
         }
 
-        DisabledBundlesString = PlayerPrefs.GetString("disabledBundles");
+        DisabledBundlesString = PlayerPrefs.GetString(Key.DISABLED_BUNDLES);
 
         Debug.Log("disabled bundles: " + DisabledBundlesString);
 
@@ -363,7 +363,7 @@ public static class BundleManager
         // info
         var info = bundleId + ";" + language.ToLower();
 
-        Analytics.LogEvent("Bundle Manager", "Download Bundle Update", info);
+        Analytics.LogEvent(Analytics.CATEGORY_BM, Analytics.ACTION_BM_DOWNLOAD_BUNDLE_UPDATE, info);
 
         ServiceClient.GetBundle(bundleId, language, result =>
         {
@@ -601,7 +601,7 @@ public static class BundleManager
 
             Debug.Log("downloading remote file: " + requestUrl);
 
-            Analytics.LogEvent("Bundle Manager", entry.custom ? "Download Custom Clip" : "Download Default Clip", entry.text);
+            Analytics.LogEvent(Analytics.CATEGORY_BM, entry.custom ? Analytics.ACTION_BM_DOWNLOAD_CUSTOM_CLIP : Analytics.ACTION_BM_DOWNLOAD_DEFAULT_CLIP, entry.text);
 
             // start downloading
             www = new WWW(requestUrl);

@@ -8,7 +8,7 @@ public class CustomBundlesController : MonoBehaviour {
 	public SpriteRenderer loading;
 	
 	public float spacing = 1f;
-	private int maxItems = 3;
+	private int maxItems = BundleManager.MAX_CUSTOM_BUNDLES;
 	
 	private CustomBundleController[] customBundles { get { return GetComponentsInChildren<CustomBundleController>(); } }
 	

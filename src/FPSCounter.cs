@@ -34,7 +34,7 @@ public class FPSCounter : MonoBehaviour {
 		
 		// Only changes of bucket are sent, which keeps event volume low.
 		if (fpsLabel != lastLogFps) {
-			Analytics.LogEvent("App", "FPS", fpsLabel);
+			Analytics.LogEvent(Analytics.CATEGORY_APP, Analytics.ACTION_APP_FPS, fpsLabel);
 		}
 		
 		lastLogFps = fpsLabel;

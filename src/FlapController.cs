@@ -19,8 +19,8 @@ public class FlapController : MonoBehaviour {
 	/// ads.
 	/// </summary>
 	public static int pullCount {
-		get {return PlayerPrefs.GetInt("pullCount", 0);}
-		set {PlayerPrefs.SetInt("pullCount", value);}
+		get {return PlayerPrefs.GetInt(Key.PULL_COUNT, 0);}
+		set {PlayerPrefs.SetInt(Key.PULL_COUNT, value);}
 	}
 	string lastLogPullCount;
 
@@ -114,7 +114,7 @@ public class FlapController : MonoBehaviour {
 			if (pullCount < 1000) name = "500 - 1000"; else
 			if (pullCount < 5000) name = "1000 - 5000"; else
 			name = "> 5000";
-		if (name != lastLogPullCount) Analytics.LogEvent("App", "Pull Count", name);
+		if (name != lastLogPullCount) Analytics.LogEvent(Analytics.CATEGORY_APP, Analytics.ACTION_APP_PULL_COUNT, name);
 		lastLogPullCount = name;
 	}
 }

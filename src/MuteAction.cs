@@ -3,7 +3,7 @@ using UnityEngine;
 public class MuteAction : Tiny.UIToggleAction {
 	
 	void Start() {
-		var muted = PlayerPrefs.GetInt("mute") == 1;
+		var muted = PlayerPrefs.GetInt(Key.MUTE) == 1;
 		toggleState = !muted;
 		
 		if (muted) {
@@ -24,6 +24,6 @@ public class MuteAction : Tiny.UIToggleAction {
 		}
 		
 		// The saved flag follows the actual playing state, not toggleState.
-		PlayerPrefs.SetInt("mute", GetComponent<AudioSource>().isPlaying ? 0 : 1);
+		PlayerPrefs.SetInt(Key.MUTE, GetComponent<AudioSource>().isPlaying ? 0 : 1);
 	}
 }

@@ -16,7 +16,7 @@ public class RateController : Singelton<RateController> {
 	/// Every rating is logged, and the player counts as rated; only 5 stars opens the store page.
 	/// </summary>
 	void Rate() {
-        Analytics.LogEvent("App", "Rate", "" + RateStarAction.rating);
+        Analytics.LogEvent(Analytics.CATEGORY_APP, Analytics.ACTION_APP_RATE, "" + RateStarAction.rating);
         RateManager.rated = true;
 		if (RateStarAction.rating == 5) {
 			var url = Application.platform == RuntimePlatform.IPhonePlayer ? iosRateURL : "market://details?id=" + BundleInfo.bundleIdentifier;

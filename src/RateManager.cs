@@ -10,12 +10,12 @@ public class RateManager : MonoBehaviour
     {
         get
         {
-            return (PlayerPrefs.GetInt("rated", 0)) == 0 ? false : true;
+            return (PlayerPrefs.GetInt(Key.RATED, 0)) == 0 ? false : true;
         }
 
         set
         {
-            PlayerPrefs.SetInt("rated", value ? 1 : 0);
+            PlayerPrefs.SetInt(Key.RATED, value ? 1 : 0);
         }
     }
 

@@ -6,13 +6,13 @@ public class SettingsController : Singelton<SettingsController> {
 	public bool dirty {private get; set;}
 
 	string language {
-		get {return PlayerPrefs.GetString("language");}
-		set {PlayerPrefs.SetString("language", value);}
+		get {return PlayerPrefs.GetString(Key.LANGUAGE);}
+		set {PlayerPrefs.SetString(Key.LANGUAGE, value);}
 	}
 
 	string disabledBundles {
-		get {return PlayerPrefs.GetString("disabledBundles");}
-		set {PlayerPrefs.SetString("disabledBundles", value);}
+		get {return PlayerPrefs.GetString(Key.DISABLED_BUNDLES);}
+		set {PlayerPrefs.SetString(Key.DISABLED_BUNDLES, value);}
 	}
 
 	void OnDispose() {

@@ -128,10 +128,10 @@ namespace Tiny
 
 				switch (type) {
 				case EffectType.SHADOW:
-					SpawnChild (TEXT_EFFECT_NAME, 1);
+					SpawnChild (TEXT_EFFECT_NAME, SHADOW_CHILD_COUNT);
 					break;
 				case EffectType.OUTLINE:
-					SpawnChild (TEXT_EFFECT_NAME, 8);
+					SpawnChild (TEXT_EFFECT_NAME, OUTLINE_CHILD_COUNT);
 					break;
 				default:
 					DeleteChildren ();
