@@ -103,10 +103,10 @@ public class AnswerController : Singelton<AnswerController> {
 	/// </summary>
 	private float AvrgSamples(float duration, float skip = 0, float resolution = 0.01f)
 	{
-		var clip = audioSource.clip.length;
+		var clipLength = audioSource.clip.length;
 		var samples = audioSource.clip.samples;
 		
-		var lengthSample = samples / clip;
+		var lengthSample = samples / clipLength;
 		var durationSample = (int)(duration * lengthSample);
 		var skipSample = (int)(skip * lengthSample);
 		var resolutionSample = (int)(resolution * lengthSample);
@@ -144,9 +144,7 @@ public class AnswerController : Singelton<AnswerController> {
 		idx %= fallback.Length;
 		lastFallbackIndex = idx;
 		
-		var fb = fallback[idx];
-		
-		return fb;
+		return fallback[idx];
 	}
 	
 	private Entry PickRandom() {

@@ -46,7 +46,7 @@ public class Singelton<T> : MonoBehaviour where T : MonoBehaviour {
 				GameObject singeltonGameObject = new GameObject(typeof(T).ToString());
 				instance = singeltonGameObject.AddComponent<T>();
 				// keeps the created manager alive across scene loads.
-				DontDestroyOnLoad(instance as UnityEngine.Object);
+				DontDestroyOnLoad(instance);
 			}
 
 			if (instance == null)

@@ -267,16 +267,16 @@ public class TextNewline : MonoBehaviour
                     continue;
                 }
 
-                // word2 is the whole word up to the split point, so the prefix and suffix checks
-                // see all the text before the cut and not only the current fraction.
-                string word2 = first;
+                // textBeforeCut is the whole word up to the split point, so the prefix and suffix
+                // checks see all the text before the cut and not only the current fraction.
+                string textBeforeCut = first;
 
                 for (int n = fractions.Count-1; n >= 0; n--)
                 {
-                    word2 = fractions[n] + word2;
+                    textBeforeCut = fractions[n] + textBeforeCut;
                 }
 
-                if (!IsHyphenAllowed(word2, last))
+                if (!IsHyphenAllowed(textBeforeCut, last))
                 {
                     continue;
                 }
@@ -285,7 +285,7 @@ public class TextNewline : MonoBehaviour
                 {
                     foreach (string prefix in knownPrefixes)
                     {
-                        if (word2.ToLower().EndsWith(prefix))
+                        if (textBeforeCut.ToLower().EndsWith(prefix))
                         {
                             fractions.Add(first);
                             word = last;
@@ -308,7 +308,7 @@ public class TextNewline : MonoBehaviour
                 {
                     foreach (string suffix in knownSuffixes)
                     {
-                        if (word2.ToLower().EndsWith(suffix))
+                        if (textBeforeCut.ToLower().EndsWith(suffix))
                         {
                             fractions.Add(first);
                             word = last;

@@ -131,8 +131,8 @@ public class UIComponent : MonoBehaviour
         disabledByTopDialog = false;
         
         if (UIDialog.TopDialog != null &&
-                (UIDialog.TopDialog).gameObject.activeSelf &&
-                !Toolkit.ContainsChild((UIDialog.TopDialog).transform, transform))
+                UIDialog.TopDialog.gameObject.activeSelf &&
+                !Toolkit.ContainsChild(UIDialog.TopDialog.transform, transform))
         {
             disabledByTopDialog = true;
         }

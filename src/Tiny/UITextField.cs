@@ -49,7 +49,7 @@ namespace Tiny
                 Component[] components = GetComponentsInChildren<TextMesh>(true);
                 if (components.Length == 0)
                     components = GetComponentsInChildren(Type.GetType("TMPro.TextMeshPro"), true);
-                return (Component[])components;
+                return components;
             }
         }
         Component textMesh
@@ -60,7 +60,7 @@ namespace Tiny
                 {
                     var components = textComponents;
                     if (components.Length > 0)
-                        textComponent = (Component)components[0];
+                        textComponent = components[0];
                 }
                 return textComponent;
             }
@@ -74,7 +74,7 @@ namespace Tiny
                 {
                     var components = textComponents;
                     if (components.Length > 1)
-                        hintTextComponent = (Component)components[1];
+                        hintTextComponent = components[1];
                 }
                 return hintTextComponent;
             }
@@ -88,7 +88,7 @@ namespace Tiny
                 {
                     var components = textComponents;
                     if (components.Length > 2)
-                        errorTextComponent = (Component)components[2];
+                        errorTextComponent = components[2];
                 }
                 return errorTextComponent;
             }
