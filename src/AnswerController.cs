@@ -106,10 +106,10 @@ public class AnswerController : Singelton<AnswerController> {
 		var clipLength = audioSource.clip.length;
 		var samples = audioSource.clip.samples;
 		
-		var lengthSample = samples / clipLength;
-		var durationSample = (int)(duration * lengthSample);
-		var skipSample = (int)(skip * lengthSample);
-		var resolutionSample = (int)(resolution * lengthSample);
+		var samplesPerSecond = samples / clipLength;
+		var durationSample = (int)(duration * samplesPerSecond);
+		var skipSample = (int)(skip * samplesPerSecond);
+		var resolutionSample = (int)(resolution * samplesPerSecond);
 		
 		var data = new float[Mathf.NextPowerOfTwo(skipSample + durationSample)];
 		audioSource.GetOutputData(data, 0);
